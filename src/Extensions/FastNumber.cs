@@ -7,7 +7,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static int Ceiling(int value, int divisor)
         {
-            // Rounds up only for a positive remainder: Ceiling(7, 2) = 3 and Ceiling(6, 2) = 3,
+            // Rounds up only for a positive remainder: Ceiling(7, 2) = 4 and Ceiling(6, 2) = 3,
             // while a negative value truncates toward zero, so Ceiling(-7, 2) = -3. A divisor of
             // zero throws DivideByZeroException.
             var ceil = (int) ((value / divisor) + (value % divisor > 0 ? 1 : 0));

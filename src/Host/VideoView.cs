@@ -148,7 +148,8 @@ namespace libmpv.Host
                 if (windowsHost is not null)
                 {
                     ForegroundWindow = new ForegroundWindow(windowsHost) { Content = ViewContent };
-                    ViewContent.MouseDown += (o, args) => _videoPanel.Focus();
+                    if (ViewContent is not null)
+                        ViewContent.MouseDown += (o, args) => _videoPanel.Focus();
                 }
 
                 _videoPanel = Template.FindName(PART_PlayerView, this) as VideoPanel;

@@ -1,0 +1,12 @@
+namespace libmpv.Host.Types
+{
+    public enum MouseInput
+    {
+        None,
+        LeftButton,
+        RightButton,
+        MiddleButton,
+        XButton1,
+        XButton2
+    }
+}

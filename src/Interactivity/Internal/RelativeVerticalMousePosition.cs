@@ -1,0 +1,8 @@
+namespace libmpv.Interactivity.Internal
+{
+    internal enum RelativeVerticalMousePosition
+    {
+        Top,
+        Middle
+    }
+}
