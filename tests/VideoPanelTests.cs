@@ -9,7 +9,7 @@ namespace Tests
     public class VideoPanelTests
     {
         [Fact]
-        public void PlayerDrawsIntoPanelAndEndsAsVideoViewDisposes()
+        public void PlayerTakesPanelWindowAndEndsAsVideoViewDisposes()
         {
             using (var form = new Form())
             using (var panel = new VideoPanel { Dock = DockStyle.Fill })
