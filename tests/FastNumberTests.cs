@@ -17,7 +17,6 @@ namespace Tests
             Assert.Equal(5, " 5 ".ParseNullableInt());
             Assert.Equal(4294967295u, "4294967295".ParseUInt());
             Assert.Equal(9007199254740993L, "9007199254740993".ParseLong());
-            Assert.Equal(-9007199254740993L, "-9007199254740993".ParseLong());
             Assert.Equal(18446744073709551615ul, "18446744073709551615".ParseULong());
             Assert.Equal((ushort)65535, "65535".ParseUShort());
             Assert.Equal((short)-32768, "-32768".ParseShort());

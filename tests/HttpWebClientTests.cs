@@ -15,15 +15,14 @@ namespace Tests
         /// <summary>
         /// Serves one request on 127.0.0.1 with the given answer and returns the request's headers
         /// </summary>
-        private static async Task<WebHeaderCollection> ServeOnce(Func<HttpWebClient, Uri, string> download,
-            HttpWebClient client, Action<HttpListenerResponse> respond, Action<string> checkBody)
+        private static async Task<WebHeaderCollection> ServeOnce(HttpWebClient client, Action<HttpListenerResponse> respond, Action<string> checkBody)
         {
             var port = FreePort();
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
                 listener.Start();
-                var body = Task.Run(() => download(client, new Uri($"http://127.0.0.1:{port}/video")));
+                var body = Task.Run(() => client.DownloadString(new Uri($"http://127.0.0.1:{port}/video")));
                 var context = await listener.GetContextAsync();
                 var headers = new WebHeaderCollection { context.Request.Headers };
                 respond(context.Response);
@@ -48,7 +47,7 @@ namespace Tests
             var client = new HttpWebClient { UserAgent = "TestAgent/1.0", Referer = "http://127.0.0.1/start" };
             client.AddCookie(new Cookie("session", "abc", "/", "127.0.0.1"));
 
-            var headers = await ServeOnce((c, uri) => c.DownloadString(uri), client, response =>
+            var headers = await ServeOnce(client, response =>
             {
                 var bytes = Encoding.UTF8.GetBytes("ok");
                 response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -65,7 +64,7 @@ namespace Tests
         {
             var client = new HttpWebClient { AutomaticDecompression = true };
 
-            var headers = await ServeOnce((c, uri) => c.DownloadString(uri), client, response =>
+            var headers = await ServeOnce(client, response =>
             {
                 var packed = new MemoryStream();
                 using (var gzip = new GZipStream(packed, CompressionMode.Compress))
