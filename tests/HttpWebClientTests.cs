@@ -57,6 +57,18 @@ namespace Tests
             Assert.Equal("http://127.0.0.1/start", headers["Referer"]);
             Assert.Equal(client.Accept, headers["Accept"]);
             Assert.Equal("session=abc", headers["Cookie"]);
+            Assert.Equal(SecurityProtocolType.Tls12, ServicePointManager.SecurityProtocol);
+        }
+
+        [Fact]
+        public async Task RedirectIsNotFollowedByDefault()
+        {
+            await ServeOnce(new HttpWebClient(), response =>
+            {
+                response.Redirect("/moved");
+                var bytes = Encoding.UTF8.GetBytes("redirect");
+                response.OutputStream.Write(bytes, 0, bytes.Length);
+            }, body => Assert.Equal("redirect", body));
         }
 
         [Fact]

@@ -180,10 +180,7 @@ namespace libmpv.HttpWeb
             webRequest.KeepAlive = KeepAlive;
             webRequest.Proxy = null;
 
-            if (AllowAutoRedirect)
-            {
-                webRequest.AllowAutoRedirect = AllowAutoRedirect;
-            }
+            webRequest.AllowAutoRedirect = AllowAutoRedirect;
 
             if (Referer.Any())
             {
@@ -206,9 +203,7 @@ namespace libmpv.HttpWeb
             }
 
             webRequest.CookieContainer = Cookies;
-            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
-                                                   | SecurityProtocolType.Tls11
-                                                   | SecurityProtocolType.Tls12;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
             ServicePointManager.DefaultConnectionLimit = 128;
             ServicePointManager.Expect100Continue = false;
 
