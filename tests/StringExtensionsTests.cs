@@ -53,6 +53,8 @@ namespace Tests
             Assert.Equal("42", "\" 42 \"".SafeTrim('"', ' '));
             Assert.Equal("x", "--x-".SafeTrim('-'));
             Assert.Equal("", ((string)null).SafeTrim());
+            Assert.True(" \t".IsNullOrWhiteSpace());
+            Assert.False(" a".IsNullOrWhiteSpace());
         }
 
         [Fact]
@@ -69,7 +71,7 @@ namespace Tests
         {
             Assert.Equal("file.mkv", @"C:\videos\file.mkv".SafeFileName());
             Assert.Equal("b.tar.gz", "/a/b.tar.gz".SafeFileName());
-            Assert.Equal("", "nofolder".SafeFileName());
+            Assert.Equal("nofolder", "nofolder".SafeFileName());
             Assert.Equal(".gz", "/a/b.tar.gz".SafeExtension());
             Assert.Equal("", "/dir.d/file".SafeExtension());
             Assert.Equal("", "file.".SafeExtension());

@@ -65,8 +65,13 @@ namespace libmpv.Extensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static bool IsNullOrWhiteSpace(this string src)
     {
-      // Only the first character is tested, so " a" counts as whitespace and "a " does not.
-      return src == null || src.Length == 0 || src[0].IsWhite();
+      if (src.IsNullOrEmpty()) { return true; }
+
+      for (var i = 0; i < src.Length; i++)
+      {
+        if (!src[i].IsWhite()) { return false; }
+      }
+      return true;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -431,6 +436,7 @@ namespace libmpv.Extensions
             return path.UnsafeSubstring(index + 1, len - index - 1);
           }
         }
+        return path;
       }
       return Empty;
     }
