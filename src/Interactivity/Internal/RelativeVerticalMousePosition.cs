@@ -3,6 +3,7 @@ namespace libmpv.Interactivity.Internal
     internal enum RelativeVerticalMousePosition
     {
         Top,
-        Middle
+        Middle,
+        Bottom
     }
 }

@@ -179,7 +179,7 @@ namespace libmpv.Interactivity.Internal
 
             if (pt.Y > elm.ActualHeight - 25 && pt.Y < elm.ActualHeight)
             {
-                return RelativeVerticalMousePosition.Top;
+                return RelativeVerticalMousePosition.Bottom;
             }
 
             return RelativeVerticalMousePosition.Middle;
