@@ -83,5 +83,15 @@ namespace Tests
             Assert.Equal(20, done);
             Assert.Equal(3, peak);
         }
+
+        [Fact]
+        public async Task ParallelForEachThrowsWhenATaskFails()
+        {
+            await Assert.ThrowsAsync<InvalidOperationException>(() => Enumerable.Range(0, 20).ParallelForEachAsync(async (x, token) =>
+            {
+                await Task.Delay(10, token);
+                if (x == 1) throw new InvalidOperationException();
+            }, 3));
+        }
     }
 }

@@ -20,14 +20,17 @@ namespace libmpv.Extensions
             // the first item that matches the type.
             if (source is null) return default;
             var e = source.GetEnumerator();
-            while (e.MoveNext())
+            using (e as IDisposable)
             {
-                var lstItem = e.Current;
+                while (e.MoveNext())
+                {
+                    var lstItem = e.Current;
 
-                // Items that are not T are skipped rather than cast, so mixed non-generic
-                // collections are allowed.
-                if (lstItem is T retVal && predicate(retVal))
-                    return retVal;
+                    // Items that are not T are skipped rather than cast, so mixed non-generic
+                    // collections are allowed.
+                    if (lstItem is T retVal && predicate(retVal))
+                        return retVal;
+                }
             }
 
             return default;
@@ -73,17 +76,20 @@ namespace libmpv.Extensions
                 return default;
 
             var en = source.GetEnumerator();
-            var next = en.MoveNext();
-
-            while (next)
+            using (en as IDisposable)
             {
-                // This is a hard cast, unlike OfTypeFirstOrDefault: an item of another type throws
-                // InvalidCastException instead of being skipped.
-                var value = (T) en.Current;
-                if (predicate(value))
-                    return value;
+                var next = en.MoveNext();
 
-                next = en.MoveNext();
+                while (next)
+                {
+                    // This is a hard cast, unlike OfTypeFirstOrDefault: an item of another type throws
+                    // InvalidCastException instead of being skipped.
+                    var value = (T) en.Current;
+                    if (predicate(value))
+                        return value;
+
+                    next = en.MoveNext();
+                }
             }
 
             return default;
@@ -115,19 +121,22 @@ namespace libmpv.Extensions
             if (source is null || predicate is null)
                 return -1;
             var en = source.GetEnumerator();
-            int index = 0;
-            var next = en.MoveNext();
-            while (next)
+            using (en as IDisposable)
             {
-                // Items are cast to T, so an item of another type throws rather than being
-                // skipped.
-                if (predicate((T) en.Current))
-                    return index;
+                int index = 0;
+                var next = en.MoveNext();
+                while (next)
+                {
+                    // Items are cast to T, so an item of another type throws rather than being
+                    // skipped.
+                    if (predicate((T) en.Current))
+                        return index;
 
-                next = en.MoveNext();
-                // Index counts every item visited, matching the position in the source; -1 means
-                // no match or a null input.
-                index += 1;
+                    next = en.MoveNext();
+                    // Index counts every item visited, matching the position in the source; -1 means
+                    // no match or a null input.
+                    index += 1;
+                }
             }
 
             return -1;
@@ -140,16 +149,19 @@ namespace libmpv.Extensions
             if (source is null || action is null)
                 return;
             var en = source.GetEnumerator();
-            // Cancellation is only checked between items, so an action that has started always
-            // runs to completion and the token never throws.
-            var next = en.MoveNext() && !token.IsCancellationRequested;
-
-            while (next)
+            using (en as IDisposable)
             {
-                var value = (T) en.Current;
-                action(value);
+                // Cancellation is only checked between items, so an action that has started always
+                // runs to completion and the token never throws.
+                var next = en.MoveNext() && !token.IsCancellationRequested;
 
-                next = en.MoveNext() && !token.IsCancellationRequested;
+                while (next)
+                {
+                    var value = (T) en.Current;
+                    action(value);
+
+                    next = en.MoveNext() && !token.IsCancellationRequested;
+                }
             }
         }
 
@@ -160,16 +172,19 @@ namespace libmpv.Extensions
             if (source is null || action is null)
                 return;
             var en = source.GetEnumerator();
-            var next = en.MoveNext() && !token.IsCancellationRequested;
-            // The index begins at start and goes up by one per item, so start = 1 gives 1-based
-            // numbering.
-            var index = start;
-            while (next)
+            using (en as IDisposable)
             {
-                var value = (T) en.Current;
-                action(value, index++);
+                var next = en.MoveNext() && !token.IsCancellationRequested;
+                // The index begins at start and goes up by one per item, so start = 1 gives 1-based
+                // numbering.
+                var index = start;
+                while (next)
+                {
+                    var value = (T) en.Current;
+                    action(value, index++);
 
-                next = en.MoveNext() && !token.IsCancellationRequested;
+                    next = en.MoveNext() && !token.IsCancellationRequested;
+                }
             }
         }
 
@@ -180,13 +195,16 @@ namespace libmpv.Extensions
             if (source is null || action is null)
                 return;
             var en = source.GetEnumerator();
-            var next = en.MoveNext() && !token.IsCancellationRequested;
-
-            while (next)
+            using (en as IDisposable)
             {
-                var value = en.Current;
-                action(value);
-                next = en.MoveNext() && !token.IsCancellationRequested;
+                var next = en.MoveNext() && !token.IsCancellationRequested;
+
+                while (next)
+                {
+                    var value = en.Current;
+                    action(value);
+                    next = en.MoveNext() && !token.IsCancellationRequested;
+                }
             }
         }
 
@@ -261,14 +279,17 @@ namespace libmpv.Extensions
             if (source is null || action is null)
                 return;
             var en = source.GetEnumerator();
-            var next = en.MoveNext() && !token.IsCancellationRequested;
-            var index = start;
-            while (next)
+            using (en as IDisposable)
             {
-                // Each action is awaited before the next item is read, so work never overlaps and
-                // items finish in source order.
-                await action((T) en.Current, index++).ConfigureAwait(false);
-                next = en.MoveNext() && !token.IsCancellationRequested;
+                var next = en.MoveNext() && !token.IsCancellationRequested;
+                var index = start;
+                while (next)
+                {
+                    // Each action is awaited before the next item is read, so work never overlaps and
+                    // items finish in source order.
+                    await action((T) en.Current, index++).ConfigureAwait(false);
+                    next = en.MoveNext() && !token.IsCancellationRequested;
+                }
             }
         }
 
@@ -294,45 +315,41 @@ namespace libmpv.Extensions
         {
             if (source is null || function is null)
                 return;
-            try
+            // Holds the tasks still in flight; its size is kept at or below maxConcurrent
+            // before each new start.
+            List<Task> TaskList = new List<Task>(maxConcurrent);
+            bool Find(Task x) => x.IsCompleted;
+            using (var en = source.GetEnumerator())
             {
-                // Holds the tasks still in flight; its size is kept at or below maxConcurrent
-                // before each new start.
-                List<Task> TaskList = new List<Task>(maxConcurrent);
-                bool Find(Task x) => x.IsCompleted;
-                using (var en = source.GetEnumerator())
+                var next = en.MoveNext() && !token.IsCancellationRequested;
+
+                while (next)
                 {
-                    var next = en.MoveNext() && !token.IsCancellationRequested;
-
-                    while (next)
+                    // With maxConcurrent at zero or below this is always true, and awaiting
+                    // WhenAny on an empty list throws ArgumentException to the caller.
+                    if (TaskList.Count >= maxConcurrent)
                     {
-                        // With maxConcurrent at zero or below this is always true, and awaiting
-                        // WhenAny on an empty list throws, which the catch below swallows.
-                        if (TaskList.Count >= maxConcurrent)
-                        {
-                            // Waits until at least one task finishes, then removes every completed
-                            // task, so more than one slot can free up at once.
-                            await Task.WhenAny(TaskList).ConfigureAwait(false);
-                            TaskList.RemoveAll(Find);
-                        }
-                        var current = en.Current;
-                        // Every task is given the same token, so cancellation reaches work already
-                        // running as well as stopping new starts.
-                        TaskList.Add(function.Invoke(current, token));
-                        next = en.MoveNext() && !token.IsCancellationRequested;
+                        // Waits until at least one task finishes, then removes every completed
+                        // task, so more than one slot can free up at once; a failed or cancelled
+                        // one throws here and no further item is started.
+                        await Task.WhenAny(TaskList).ConfigureAwait(false);
+                        var finished = TaskList.FindAll(Find);
+                        TaskList.RemoveAll(finished.Contains);
+                        await Task.WhenAll(finished).ConfigureAwait(false);
                     }
+                    var current = en.Current;
+                    // Every task is given the same token, so cancellation reaches work already
+                    // running as well as stopping new starts.
+                    TaskList.Add(function.Invoke(current, token));
+                    next = en.MoveNext() && !token.IsCancellationRequested;
                 }
+            }
 
-                // WhenAll is skipped when nothing was started, and it waits for every task still
-                // pending.
-                if (TaskList.Count > 0)
-                    await Task.WhenAll(TaskList).ConfigureAwait(false);
-                TaskList.Clear();
-            }
-            catch
-            {
-                // ignored
-            }
+            // WhenAll is skipped when nothing was started, and it waits for every task still
+            // pending.
+            if (TaskList.Count > 0)
+                await Task.WhenAll(TaskList).ConfigureAwait(false);
+            TaskList.Clear();
         }
     } 
 }
