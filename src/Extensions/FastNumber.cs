@@ -10,9 +10,7 @@ namespace libmpv.Extensions
             // Rounds up only for a positive remainder: Ceiling(7, 2) = 4 and Ceiling(6, 2) = 3,
             // while a negative value truncates toward zero, so Ceiling(-7, 2) = -3. A divisor of
             // zero throws DivideByZeroException.
-            var ceil = (int) ((value / divisor) + (value % divisor > 0 ? 1 : 0));
- 
-            return ceil;
+            return value / divisor + (value % divisor > 0 ? 1 : 0);
         }
         
         #region JSON  String Casts
@@ -147,7 +145,7 @@ namespace libmpv.Extensions
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static unsafe ulong FastULongParse(string src)
         {
-            if (src.IsNullOrEmpty()) return 0lu;
+            if (src.IsNullOrEmpty()) return 0UL;
             fixed (char* number = src)
             {
                 return FastULongParse(number);
