@@ -26,7 +26,7 @@ namespace libmpv.Extensions
     /// Holds 32, the distance between an ASCII lowercase letter and its uppercase form ('a' is 97,
     /// 'A' is 65). Only A to Z and a to z are shifted by it.
     /// </summary>
-    private static readonly char _cdiff = ' ';
+    private static readonly char _caseDifference = ' ';
     /// <summary>
     /// Matches only text with an http or https scheme followed somewhere by a dot. The pattern is
     /// not anchored, so the scheme may appear anywhere in the value.
@@ -121,15 +121,15 @@ namespace libmpv.Extensions
       // trusted as given, and a non-empty source with an empty pattern returns 0.
       if (source == null || pattern == null || patternLength < 0 || sourceLength < 1) { return -1; }
 
-      var maxLenX = sourceLength - 1;
+      var lastIndex = sourceLength - 1;
       // Last start position that still fits the pattern. For a source of 5 chars and a pattern of
       // 2, this is 3.
-      var maxLenY = maxLenX - patternLength + 1;
-      if (maxLenY < 0) { return -1; }
+      var lastStart = lastIndex - patternLength + 1;
+      if (lastStart < 0) { return -1; }
       if (patternLength == 0) { return 0; }
       var charA = pattern[0];
 
-      for (var x = 0; x <= maxLenY; x++)
+      for (var x = 0; x <= lastStart; x++)
       {
         if (source[x] != charA) { continue; }
 
@@ -156,15 +156,15 @@ namespace libmpv.Extensions
     {
       if (source == null || pattern == null || patternLength < 0 || sourceLength < 1) { return -1; }
 
-      var maxLenX = sourceLength - 1;
-      var maxLenY = maxLenX - patternLength + 1;
-      if (maxLenY < 0) { return -1; }
+      var lastIndex = sourceLength - 1;
+      var lastStart = lastIndex - patternLength + 1;
+      if (lastStart < 0) { return -1; }
       if (patternLength == 0) { return 0; }
 
       char cx, cy;
       var charA = pattern[0].CharToUpper();
 
-      for (var x = 0; x <= maxLenY; x++)
+      for (var x = 0; x <= lastStart; x++)
       {
         cx = source[x].CharToUpper();
         if (cx != charA) { continue; }
@@ -251,7 +251,7 @@ namespace libmpv.Extensions
     internal static unsafe int CompareStringHelper(string strA, string strB)
     {
       var lenA = Min(strA.Length, strB.Length);
-      var lengthDelta = -1;
+      var diffOffset = -1;
 
       fixed (char* ap = strA)
       {
@@ -264,24 +264,24 @@ namespace libmpv.Extensions
           // the differing pair.
           while (lenA >= 10)
           {
-            if (*(int*)a != *(int*)b) { lengthDelta = 0; break; }
-            if (*(int*)(a + 2) != *(int*)(b + 2)) { lengthDelta = 2; break; }
-            if (*(int*)(a + 4) != *(int*)(b + 4)) { lengthDelta = 4; break; }
-            if (*(int*)(a + 6) != *(int*)(b + 6)) { lengthDelta = 6; break; }
-            if (*(int*)(a + 8) != *(int*)(b + 8)) { lengthDelta = 8; break; }
+            if (*(int*)a != *(int*)b) { diffOffset = 0; break; }
+            if (*(int*)(a + 2) != *(int*)(b + 2)) { diffOffset = 2; break; }
+            if (*(int*)(a + 4) != *(int*)(b + 4)) { diffOffset = 4; break; }
+            if (*(int*)(a + 6) != *(int*)(b + 6)) { diffOffset = 6; break; }
+            if (*(int*)(a + 8) != *(int*)(b + 8)) { diffOffset = 8; break; }
 
             a += 10;
             b += 10;
             lenA -= 10;
           }
 
-          if (lengthDelta != -1)
+          if (diffOffset != -1)
           {
-            a += lengthDelta;
-            b += lengthDelta;
+            a += diffOffset;
+            b += diffOffset;
 
-            var fristDiff = *a - *b;
-            if (fristDiff != 0) { return fristDiff; }
+            var firstDiff = *a - *b;
+            if (firstDiff != 0) { return firstDiff; }
 
             // The first char of the pair matched, so the difference must be in the second char.
             return a[1] - b[1];
@@ -297,8 +297,8 @@ namespace libmpv.Extensions
 
           if (lenA > 0)
           {
-            var fristDiff = *a - *b;
-            if (fristDiff != 0) { return fristDiff; }
+            var firstDiff = *a - *b;
+            if (firstDiff != 0) { return firstDiff; }
             return a[1] - b[1];
           }
           // Every shared char is equal, so the result is decided by length.
@@ -525,13 +525,13 @@ namespace libmpv.Extensions
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     private static char CharToLower(this char c)
     {
-      return c >= 'A' && c <= 'Z' ? (char)(c + _cdiff) : c;
+      return c >= 'A' && c <= 'Z' ? (char)(c + _caseDifference) : c;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     private static char CharToUpper(this char c)
     {
-      return c >= 'a' && c <= 'z' ? (char)(c - _cdiff) : c;
+      return c >= 'a' && c <= 'z' ? (char)(c - _caseDifference) : c;
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -653,15 +653,14 @@ namespace libmpv.Extensions
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
-    public static unsafe string UnsafeSubstring(this string src, int start, int end)
+    public static unsafe string UnsafeSubstring(this string src, int start, int length)
     {
-      if (src.IsNullOrEmpty() || start < 0 || start > src.Length || end <= 0 || start > src.Length - end) { return Empty; }
+      if (src.IsNullOrEmpty() || start < 0 || start > src.Length || length <= 0 || start > src.Length - length) { return Empty; }
 
-      if (start == 0 && end == src.Length) { return src; }
+      if (start == 0 && length == src.Length) { return src; }
       fixed (char* c = src)
       {
-        var c2 = c;
-        return new string(c2, start, end);
+        return new string(c, start, length);
       }
     }
   }
