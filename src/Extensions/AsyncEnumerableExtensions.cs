@@ -317,8 +317,8 @@ namespace libmpv.Extensions
                 return;
             // Holds the tasks still in flight; its size is kept at or below maxConcurrent
             // before each new start.
-            List<Task> TaskList = new List<Task>(maxConcurrent);
-            bool Find(Task x) => x.IsCompleted;
+            List<Task> taskList = new List<Task>(maxConcurrent);
+            bool IsCompleted(Task x) => x.IsCompleted;
             using (var en = source.GetEnumerator())
             {
                 var next = en.MoveNext() && !token.IsCancellationRequested;
@@ -327,29 +327,29 @@ namespace libmpv.Extensions
                 {
                     // With maxConcurrent at zero or below this is always true, and awaiting
                     // WhenAny on an empty list throws ArgumentException to the caller.
-                    if (TaskList.Count >= maxConcurrent)
+                    if (taskList.Count >= maxConcurrent)
                     {
                         // Waits until at least one task finishes, then removes every completed
                         // task, so more than one slot can free up at once; a failed or cancelled
                         // one throws here and no further item is started.
-                        await Task.WhenAny(TaskList).ConfigureAwait(false);
-                        var finished = TaskList.FindAll(Find);
-                        TaskList.RemoveAll(finished.Contains);
+                        await Task.WhenAny(taskList).ConfigureAwait(false);
+                        var finished = taskList.FindAll(IsCompleted);
+                        taskList.RemoveAll(finished.Contains);
                         await Task.WhenAll(finished).ConfigureAwait(false);
                     }
                     var current = en.Current;
                     // Every task is given the same token, so cancellation reaches work already
                     // running as well as stopping new starts.
-                    TaskList.Add(function.Invoke(current, token));
+                    taskList.Add(function.Invoke(current, token));
                     next = en.MoveNext() && !token.IsCancellationRequested;
                 }
             }
 
             // WhenAll is skipped when nothing was started, and it waits for every task still
             // pending.
-            if (TaskList.Count > 0)
-                await Task.WhenAll(TaskList).ConfigureAwait(false);
-            TaskList.Clear();
+            if (taskList.Count > 0)
+                await Task.WhenAll(taskList).ConfigureAwait(false);
+            taskList.Clear();
         }
     } 
 }
