@@ -158,7 +158,7 @@ namespace libmpv.Host
                 // init player helper that controls the player and video
                 if (Hwnd == IntPtr.Zero)
                 {
-                    Trace.WriteLine($"HWND is NULL, aborting...");
+                    Trace.WriteLine("HWND is NULL, aborting...");
                     return;
                 }
 
@@ -223,7 +223,7 @@ namespace libmpv.Host
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop, true))
             {
-                string[] files = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 
                 if (files is not null && files.Length == 1)
                 {

@@ -13,11 +13,11 @@ namespace libmpv.Host.Types
         {
         }
 
-        public MouseStateEventArgs(int x, int y, int clicks, MouseInput mi)
+        public MouseStateEventArgs(int x, int y, int clicks, MouseInput button)
         {
             this.X = x;
             this.Y = y;
-            this.Button = mi;
+            this.Button = button;
             this.ClickCount = clicks;
         }
 
